@@ -28,7 +28,8 @@ public sealed class JsonHistoryRepository : IHistoryRepository
             return Array.Empty<ReceivedItem>();
         }
 
-        await using var stream = File.OpenRead(_filePath);
+        // FileShare.Delete lets a concurrent AddAsync replace the file while it is read.
+        await using var stream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete);
         var items = await JsonSerializer.DeserializeAsync<List<ReceivedItem>>(stream, Options, cancellationToken);
         return items ?? [];
     }

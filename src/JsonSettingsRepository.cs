@@ -15,8 +15,8 @@ public sealed class JsonSettingsRepository : ISettingsRepository
 
     public async Task<BridgeSettings> LoadAsync(CancellationToken cancellationToken = default)
     {
-        // A missing file means a fresh install. The marker is set to 1 here, so the DPI upgrade
-        // below never runs on new settings.
+        // A missing file means a fresh install. The marker is set to 1 here, so neither fix
+        // below runs on new settings.
         if (!File.Exists(_filePath))
         {
             return new BridgeSettings
@@ -27,20 +27,22 @@ public sealed class JsonSettingsRepository : ISettingsRepository
         }
 
         BridgeSettings result;
-        await using (var stream = File.OpenRead(_filePath))
+        // FileShare.Delete lets a concurrent SaveAsync replace the file while it is read.
+        await using (var stream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete))
         {
             var settings = await JsonSerializer.DeserializeAsync<BridgeSettings>(stream, Options, cancellationToken);
             result = settings ?? new BridgeSettings();
         }
 
         // One-time fix for a persisted save location: when the configured folder is
-        // exactly Documents\Windrop, it is reset to BridgeSettings.DefaultSaveFolder.
-        // Any other folder is left untouched.
+        // exactly Documents\Windrop in a file from before the version marker, it is reset to
+        // BridgeSettings.DefaultSaveFolder. Any other folder, or one the user chooses later, is
+        // left untouched.
         bool migrated = false;
         string autoSaveRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Windrop");
         // Both paths are made absolute and compared case-insensitively, so relative or differently
         // cased forms of the same folder still match.
-        if (string.Equals(
+        if (result.RenderQualityVersion < 1 && string.Equals(
             Path.GetFullPath(result.SaveFolder),
             Path.GetFullPath(autoSaveRoot),
             StringComparison.OrdinalIgnoreCase))

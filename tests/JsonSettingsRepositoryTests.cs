@@ -41,10 +41,10 @@ public sealed class JsonSettingsRepositoryTests : IDisposable
     }
 
     [Fact]
-    public async Task AFileAtVersionOneKeepsAChosenFolderAndALoweredDpi()
+    public async Task AFileAtVersionOneKeepsAChosenDocumentsWindropFolderAndALoweredDpi()
     {
         var store = new JsonSettingsRepository(_folder);
-        var chosen = Path.Combine(_folder, "Chosen");
+        var chosen = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Windrop");
         await store.SaveAsync(new BridgeSettings { SaveFolder = chosen, PdfRenderDpi = 300, RenderQualityVersion = 1 });
 
         var settings = await store.LoadAsync();
