@@ -30,8 +30,7 @@ public sealed class JsonHistoryRepository : IHistoryRepository
 
         // FileShare.Delete lets a concurrent AddAsync replace the file while it is read.
         await using var stream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete);
-        var items = await JsonSerializer.DeserializeAsync<List<ReceivedItem>>(stream, Options, cancellationToken);
-        return items ?? [];
+        return await JsonSerializer.DeserializeAsync<List<ReceivedItem>>(stream, Options, cancellationToken) ?? [];
     }
 
     public async Task AddAsync(ReceivedItem item, CancellationToken cancellationToken = default)

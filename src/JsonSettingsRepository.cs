@@ -30,8 +30,7 @@ public sealed class JsonSettingsRepository : ISettingsRepository
         // FileShare.Delete lets a concurrent SaveAsync replace the file while it is read.
         await using (var stream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete))
         {
-            var settings = await JsonSerializer.DeserializeAsync<BridgeSettings>(stream, Options, cancellationToken);
-            result = settings ?? new BridgeSettings();
+            result = await JsonSerializer.DeserializeAsync<BridgeSettings>(stream, Options, cancellationToken) ?? new BridgeSettings();
         }
 
         // One-time fix for a persisted save location: when the configured folder is
